@@ -56,8 +56,8 @@ namespace MultiOrder
         }
 
         /// <summary>
-        /// Only OK copies the path text into the settings; Применить saves and re-initialises
-        /// without taking it.
+        /// OK and Применить both copy the path text into the settings, save and re-initialise;
+        /// OK also closes the window.
         /// </summary>
         private void button1_Click(object sender, RoutedEventArgs e)
         {
@@ -69,6 +69,7 @@ namespace MultiOrder
 
         private void button4_Click(object sender, RoutedEventArgs e)
         {
+            MainWindow.Instance._MainSettings.QuikPath = textBox1.Text;
             MainWindow.Instance.SaveSettings();
             MainWindow.Instance.Init();
         }

@@ -189,7 +189,9 @@ namespace MultiOrder
 
         private void datePicker1_SelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
-            // Gives for example 20240315; SelectedDate.Value throws if the date is cleared.
+            if (!datePicker1.SelectedDate.HasValue)
+                return;
+            // Gives for example 20240315; a cleared date keeps the previous Expiry.
             Expiry = datePicker1.SelectedDate.Value.ToString("yyyy") + datePicker1.SelectedDate.Value.ToString("MM") + datePicker1.SelectedDate.Value.ToString("dd");
         }
     }
