@@ -21,11 +21,13 @@ namespace MultiOrder
             InitializeComponent();
             SecList = new Collection<MainWindow.Security>();
             // Any failure, such as a missing file or a line with fewer than three fields, is
-            // swallowed; the list then stays empty or holds only the rows read before the failure.
+            // swallowed; the list then stays empty or holds only the rows read before the failure,
+            // and the file is closed in either case.
+            System.IO.StreamReader myFile = null;
             try
             {
                 // The file is read as windows-1251 so that Cyrillic names load correctly.
-                System.IO.StreamReader myFile = new System.IO.StreamReader(MainWindow.Instance.CurrentDir + "defaultsecurities.txt", System.Text.Encoding.GetEncoding("windows-1251"));
+                myFile = new System.IO.StreamReader(MainWindow.Instance.CurrentDir + "defaultsecurities.txt", System.Text.Encoding.GetEncoding("windows-1251"));
                 string Line = myFile.ReadLine();
                 while (Line != null)
                 {
@@ -38,10 +40,14 @@ namespace MultiOrder
                     });
                     Line = myFile.ReadLine();
                 }
-                myFile.Dispose();
                 listView1.ItemsSource = SecList;
             }
             catch { }
+            finally
+            {
+                if (myFile != null)
+                    myFile.Dispose();
+            }
         }
 
         /// <summary>

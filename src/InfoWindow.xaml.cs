@@ -304,9 +304,14 @@ namespace MultiOrder
         {
             int x = 0;
             // Sends the raw transaction strings, not the table rows. The same 3-transaction limit
-            // as PrintParams applies unless IsTorvetraQuik is set.
+            // as PrintParams applies unless IsTorvetraQuik is set, and the same length check stops
+            // at the trailing newlines.
             foreach(string val in Transactions.Split('|'))
             {
+                if (val.Count()<3)
+                {
+                    break;
+                }
                 x += 1;
                 if (!MainWindow.Instance.IsTorvetraQuik && x>3)
                 {

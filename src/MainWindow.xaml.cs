@@ -51,6 +51,9 @@ namespace MultiOrder
         {
             uint pid = 0;
             GetWindowThreadProcessId(hwnd, out pid);
+            // A process with no main window gives no pid, and so no path.
+            if (pid == 0)
+                return "";
             Process proc = Process.GetProcessById((int)pid);
             return proc.MainModule.FileName.ToString();
         }
@@ -135,15 +138,15 @@ namespace MultiOrder
         /// </summary>
         public void SendAsyncTransaction(string transaction)
         {
-             Write(_MainSettings.QuikPath + "\\multiorder.tri", transaction + "\n", true);
-
+             if (!Write(_MainSettings.QuikPath + "\\multiorder.tri", transaction + "\n", true))
+                 MessageBox.Show("Транзакция не записана:\n" + transaction);
         }
 
         #endregion
 
         #region Система
 
-        public static void Write(string fileName, string str, bool type)
+        public static bool Write(string fileName, string str, bool type)
         {
             try
             {
@@ -151,9 +154,11 @@ namespace MultiOrder
                 sw.Write(str);
                 sw.Close();
                 sw.Dispose();
+                return true;
             }
             catch
             {
+                return false;
             }
         }
 
@@ -335,22 +340,27 @@ namespace MultiOrder
 
         public void ReadSettings()
         {
+            // Each file is read on its own, so that a missing or broken one leaves the others
+            // loaded.
             try
             {
                 XmlSerializer serializer = new XmlSerializer(this._MainSettings.GetType());
-                TextReader reader = new StreamReader(this.CurrentDir + "MainSettings.xml");
-                this._MainSettings = (MainSettings)serializer.Deserialize(reader);
-                reader.Close();
-
-                serializer = new XmlSerializer(this.SecList.GetType());
-                reader = new StreamReader(this.CurrentDir + "SecList.xml");
-                this.SecList = (Collection<Security>)serializer.Deserialize(reader);
-                reader.Close();
-
-                serializer = new XmlSerializer(this.ClientList.GetType());
-                reader = new StreamReader(this.CurrentDir + "ClientList.xml");
-                this.ClientList = (Collection<Client>)serializer.Deserialize(reader);
-                reader.Close();
+                using (TextReader reader = new StreamReader(this.CurrentDir + "MainSettings.xml"))
+                    this._MainSettings = (MainSettings)serializer.Deserialize(reader);
+            }
+            catch { }
+            try
+            {
+                XmlSerializer serializer = new XmlSerializer(this.SecList.GetType());
+                using (TextReader reader = new StreamReader(this.CurrentDir + "SecList.xml"))
+                    this.SecList = (Collection<Security>)serializer.Deserialize(reader);
+            }
+            catch { }
+            try
+            {
+                XmlSerializer serializer = new XmlSerializer(this.ClientList.GetType());
+                using (TextReader reader = new StreamReader(this.CurrentDir + "ClientList.xml"))
+                    this.ClientList = (Collection<Client>)serializer.Deserialize(reader);
             }
             catch { }
 
@@ -378,7 +388,10 @@ namespace MultiOrder
                 serializer.Serialize(writer, this.ClientList);
                 writer.Close();
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Настройки не сохранены: " + ex.Message);
+            }
         }
 
         #endregion

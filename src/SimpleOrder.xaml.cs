@@ -42,6 +42,11 @@ namespace MultiOrder
             Operation = "S";
         }
 
+        private string ClientComment()
+        {
+            return textBox3.Text.Replace(";", "").Replace("|", "");
+        }
+
         /// <summary>
         /// Кнопка создания лимитоных заявок - печать в новом окне
         /// </summary>
@@ -50,22 +55,22 @@ namespace MultiOrder
         private void button1_Click(object sender, RoutedEventArgs e)
         {
             // Comment (textBox3) is optional. Count, quantity, price and step are required, and a
-            // direction must be chosen.
-            if (textBox1.Text != "" && textBox2.Text != "" && textBox4.Text != ""   && textBox5.Text != "" && Operation != "")
+            // direction must be chosen. A price or step left as a lone "-" counts as not filled.
+            if (textBox1.Text != "" && textBox2.Text != "" && textBox4.Text != ""   && textBox5.Text != "" && Operation != "" && textBox4.Text != "-" && textBox5.Text != "-")
             {
                 if (MainWindow.Instance.IsQuikStarted()) 
                 {
                     InfoWindow newWindow = new InfoWindow();
                     // Each pass builds one limit order and asks GetTransId for a fresh TRANS_ID.
-                    // Convert.ToInt16 throws above 32767.
-                    for (int x = 0; x < Convert.ToInt16(textBox1.Text); x++)
+                    // The count is read as the Int32 that ValidateInt accepts.
+                    for (int x = 0; x < Convert.ToInt32(textBox1.Text); x++)
                     {
                         if (Operation == "B")
                         {
-                            // CLIENT_CODE carries the comment after "//". InfoWindow hides it in
-                            // the preview but still sends it.
+                            // CLIENT_CODE carries the comment after "//", without ";" and "|".
+                            // InfoWindow hides it in the preview but still sends it.
                             newWindow.Transactions += ("ACCOUNT=" + MainWindow.Instance.ClientList.ElementAt(MainWindow.Instance.comboBox3.SelectedIndex)._Firm + "; " +
-                                                       "\nCLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + textBox3.Text + "; " +
+                                                       "\nCLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + ClientComment() + "; " +
                                                         "\nTYPE=L; " +
                                                         "\nTRANS_ID=" + MainWindow.Instance.GetTransId() + "; " +
                                                         "\nSECCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecCode + "; " +
@@ -79,7 +84,7 @@ namespace MultiOrder
                         if (Operation == "S")
                         {
                             newWindow.Transactions += ("ACCOUNT=" + MainWindow.Instance.ClientList.ElementAt(MainWindow.Instance.comboBox3.SelectedIndex)._Firm + "; " +
-                                                        "\nCLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + textBox3.Text + "; " +
+                                                        "\nCLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + ClientComment() + "; " +
                                                         "\nTYPE=L; " +
                                                         "\nTRANS_ID=" + MainWindow.Instance.GetTransId() + "; " +
                                                         "\nSECCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecCode + "; " +

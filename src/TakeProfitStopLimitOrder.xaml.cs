@@ -54,16 +54,16 @@ namespace MultiOrder
         private void button1_Click(object sender, RoutedEventArgs e)
         {
             // Every numeric field and a chosen side must be filled. The number fields hold only
-            // text that parsed or a lone "-", so a field left as "-" fails Convert.ToDecimal
-            // below.
-            if (textBox1.Text != "" && textBox2.Text != "" && textBox4.Text != "" && textBox5.Text != "" && textBox6.Text != "" && textBox7.Text != "" && textBox8.Text != "" && textBox9.Text != "" && textBox10.Text != "" && Operation != "")
+            // text that parsed or a lone "-", so a field that Convert.ToDecimal reads below must
+            // not be left as "-".
+            if (textBox1.Text != "" && textBox2.Text != "" && textBox4.Text != "" && textBox5.Text != "" && textBox6.Text != "" && textBox7.Text != "" && textBox8.Text != "" && textBox9.Text != "" && textBox10.Text != "" && Operation != "" &&
+                textBox4.Text != "-" && textBox5.Text != "-" && textBox6.Text != "-" && textBox7.Text != "-" && textBox8.Text != "-")
                 if (MainWindow.Instance.IsQuikStarted())
                 {
                     InfoWindow window = new InfoWindow();
 
-                    // The order count is read with Convert.ToInt16, so a value above 32767 throws
-                    // even though ValidateInt accepted it as Int32.
-                    for (int i = 0; i < Convert.ToInt16(textBox1.Text); i++)
+                    // The order count is read as the Int32 that ValidateInt accepted.
+                    for (int i = 0; i < Convert.ToInt32(textBox1.Text); i++)
                     {
                         decimal SP2, price2;
                         if (Operation == "B")
@@ -154,8 +154,9 @@ namespace MultiOrder
         {
             datePicker1.IsEnabled = true;
             // Expiry stays TODAY until a date is picked; datePicker1_SelectedDateChanged then
-            // writes it as yyyyMMdd, e.g. 20240105.
+            // writes it as yyyyMMdd, e.g. 20240105, here too for a date the picker still shows.
             Expiry = "TODAY";
+            datePicker1_SelectedDateChanged(sender, null);
         }
 
         private void radioButton4_Click(object sender, RoutedEventArgs e)

@@ -12,7 +12,7 @@ namespace MultiOrder {
         public About() 
         {
             this.InitializeComponent();
-            this.textBlock1.Text = "Версия " + FileVersionInfo.GetVersionInfo(Environment.CurrentDirectory + "\\MultiOrder.exe").FileVersion;
+            this.textBlock1.Text = "Версия " + FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location).FileVersion;
             if (MainWindow.Instance.LicUser != "")
             {
                 this.textBlock3.Text = "Лицензия: " + MainWindow.Instance.LicUser;

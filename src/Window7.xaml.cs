@@ -50,6 +50,11 @@ namespace MultiOrder
             textBlock8.Text = "Отступ от макс";
         }
 
+        private string ClientComment()
+        {
+            return textBox3.Text.Replace(";", "").Replace("|", "");
+        }
+
         /// <summary>
         /// Кнопка выгрузки транзакций
         /// </summary>
@@ -58,17 +63,18 @@ namespace MultiOrder
         private void button1_Click(object sender, RoutedEventArgs e)
         {
             // The comment field textBox3 may be empty. Operation stays "" until a side is chosen,
-            // so nothing can be built before that.
+            // so nothing can be built before that. A start price or step left as a lone "-" counts
+            // as not filled.
             if (textBox1.Text != "" && textBox2.Text != "" && textBox4.Text != "" && textBox5.Text != "" && textBox6.Text != "" &&
-                textBox7.Text != "" && Operation != "")
+                textBox7.Text != "" && Operation != "" && textBox4.Text != "-" && textBox5.Text != "-")
             {
                 if (MainWindow.Instance.IsQuikStarted())
                 {
                     InfoWindow a = new InfoWindow();
-                    // The count is parsed again on every pass. A value above 32767 throws
-                    // OverflowException. Zero or a negative count builds no orders, and the dialog
-                    // opens with no transactions.
-                    for (int i = 0; i < Convert.ToInt16(textBox1.Text); i++)
+                    // The count is parsed again on every pass, as the Int32 that ValidateInt accepts.
+                    // Zero or a negative count builds no orders, and the dialog opens with no
+                    // transactions.
+                    for (int i = 0; i < Convert.ToInt32(textBox1.Text); i++)
                     {
                         if (Operation == "B")
                         {
@@ -76,7 +82,7 @@ namespace MultiOrder
                             // at 0, so the first order sits at the start price. Start 100 and step
                             // 0.5 give 100, 99.5, 99.0.
                             a.Transactions = a.Transactions +
-                                "CLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + textBox3.Text + "; \n" +
+                                "CLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + ClientComment() + "; \n" +
                                 "SECCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecCode + "; \n" +
                                 "CLASSCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecClass + "; \n" +
                                 "OPERATION=" + Operation + "; \nQUANTITY=" + MainWindow.Instance.CheckQiuk(textBox2.Text) + ";\nACTION=NEW_STOP_ORDER; " +
@@ -90,7 +96,7 @@ namespace MultiOrder
                             // Sell orders step the trigger upward. Start 100 and step 0.5 give
                             // 100, 100.5, 101.0.
                             a.Transactions = a.Transactions +
-                                "CLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + textBox3.Text + "; \n" +
+                                "CLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + ClientComment() + "; \n" +
                                 "SECCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecCode + "; \n" +
                                 "CLASSCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecClass + "; \n" +
                                 "OPERATION=" + Operation + "; \nQUANTITY=" + MainWindow.Instance.CheckQiuk(textBox2.Text) + ";\nACTION=NEW_STOP_ORDER; " +
@@ -179,10 +185,11 @@ namespace MultiOrder
         /// <param name="e"></param>
         private void radioButton3_Click(object sender, RoutedEventArgs e)
         {
-            // This handler is attached to radioButton5, "До даты". Expiry stays TODAY until a date
-            // is picked in datePicker1.
+            // This handler is attached to radioButton5, "До даты". Expiry takes the date that
+            // datePicker1 shows, and stays TODAY while none is picked.
             datePicker1.IsEnabled = true;
             Expiry = "TODAY";
+            datePicker1_SelectedDateChanged(sender, null);
         }
 
         private void radioButton4_Click(object sender, RoutedEventArgs e)

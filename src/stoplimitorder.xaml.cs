@@ -51,6 +51,11 @@ namespace MultiOrder
             textBlock4.Text = "Начальный стоп-лимит,если цена <=";
         }
 
+        private string ClientComment()
+        {
+            return textBox3.Text.Replace(";", "").Replace("|", "");
+        }
+
         /// <summary>
         /// Builds the whole ladder as one text block and shows it in an InfoWindow for review;
         /// nothing is sent from this method.
@@ -58,20 +63,22 @@ namespace MultiOrder
         private void button1_Click(object sender, RoutedEventArgs e)
         {
             // The comment field textBox3 is the only optional input.
-            if (textBox1.Text != "" && textBox2.Text != "" && textBox4.Text != "" && textBox5.Text != "" && textBox6.Text != "" && Operation != "")
+            // A price, step or offset left as a lone "-" counts as not filled.
+            if (textBox1.Text != "" && textBox2.Text != "" && textBox4.Text != "" && textBox5.Text != "" && textBox6.Text != "" && Operation != "" &&
+                textBox4.Text != "-" && textBox5.Text != "-" && textBox6.Text != "-")
             {
                 if (MainWindow.Instance.IsQuikStarted())
                 {
                     InfoWindow Title = new InfoWindow();
-                    // Convert.ToInt16 throws OverflowException above 32767 orders, and a count of
-                    // zero gives an empty list.
-                    for (int i = 0; i < Convert.ToInt16(textBox1.Text); i++)
+                    // The count is read as an Int32, as ValidateInt accepts it, and a count of zero
+                    // gives an empty list.
+                    for (int i = 0; i < Convert.ToInt32(textBox1.Text); i++)
                     {
                         if (Operation == "B")
                         {
                             // Buy example: start 100, step 0.5, offset 0.2, i = 2 gives STOPPRICE
                             // 101 and PRICE 101.2, so the limit sits above the stop.
-                            Title.Transactions += "ACTION=NEW_STOP_ORDER; CLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + textBox3.Text + "; \n" +
+                            Title.Transactions += "ACTION=NEW_STOP_ORDER; CLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + ClientComment() + "; \n" +
                                 "SECCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecCode + "; \n" +
                                 "CLASSCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecClass + "; \n" +
                                 "OPERATION=" + Operation + "; \n" +
@@ -89,7 +96,7 @@ namespace MultiOrder
                         // once per order, so each order gets its own TRANS_ID.
                         if (Operation == "S")
                         {
-                            Title.Transactions += "CLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + textBox3.Text + "; \n" +
+                            Title.Transactions += "CLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + ClientComment() + "; \n" +
                                 "SECCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecCode + "; \n" +
                                 "CLASSCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecClass + "; \n" +
                                 "OPERATION=" + Operation + "; \n" +
@@ -135,8 +142,8 @@ namespace MultiOrder
 
         private void ValidateDecimal(object sender, TextChangedEventArgs e)
         {
-            // A lone "-" passes so that negative values can be typed; a complete "-" is still
-            // rejected later by Convert.ToDecimal in button1_Click.
+            // A lone "-" passes so that negative values can be typed; button1_Click refuses a field
+            // left as "-".
             if ((sender as TextBox).Text != "-")
             {
                 try
@@ -161,13 +168,14 @@ namespace MultiOrder
         }
 
         /// <summary>
-        /// Keeps "TODAY" until a date is actually picked, so choosing this mode without a date
-        /// still sends a day order.
+        /// Takes the date the picker shows; with no date picked yet it keeps "TODAY", so choosing
+        /// this mode without a date still sends a day order.
         /// </summary>
         private void radioButton5_Click(object sender, RoutedEventArgs e)
         {
             datePicker1.IsEnabled = true;
             Expiry = "TODAY";
+            datePicker1_SelectedDateChanged(sender, null);
         }
 
         private void radioButton4_Click(object sender, RoutedEventArgs e)
