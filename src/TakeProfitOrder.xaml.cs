@@ -183,10 +183,10 @@ namespace MultiOrder
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void radioButton3_Click(object sender, RoutedEventArgs e)
+        private void radioButton5_Click(object sender, RoutedEventArgs e)
         {
-            // This handler is attached to radioButton5, "До даты". Expiry takes the date that
-            // datePicker1 shows, and stays TODAY while none is picked.
+            // "До даты": Expiry takes the date that datePicker1 shows, and stays TODAY while none
+            // is picked.
             datePicker1.IsEnabled = true;
             Expiry = "TODAY";
             datePicker1_SelectedDateChanged(sender, null);
@@ -199,10 +199,9 @@ namespace MultiOrder
         }
 
         /// <summary>
-        /// In the XAML this handler is attached to radioButton3, the "Сегодня" option, which is
-        /// checked at start.
+        /// "Сегодня", which is checked at start.
         /// </summary>
-        private void radioButton5_Click(object sender, RoutedEventArgs e)
+        private void radioButton3_Click(object sender, RoutedEventArgs e)
         {
             datePicker1.IsEnabled = false;
             // Assigning SelectedDate raises datePicker1_SelectedDateChanged, which writes today's
