@@ -33,16 +33,16 @@ namespace MultiOrder
 
         private void button3_Click(object sender, RoutedEventArgs e)
         {
-            System.Windows.Forms.FolderBrowserDialog Op = new System.Windows.Forms.FolderBrowserDialog();
+            System.Windows.Forms.FolderBrowserDialog folderDialog = new System.Windows.Forms.FolderBrowserDialog();
             if (textBox1.Text != "")
             {
-                Op.SelectedPath = textBox1.Text;
+                folderDialog.SelectedPath = textBox1.Text;
             }
-            if (Op.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            if (folderDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                textBox1.Text = Op.SelectedPath;
+                textBox1.Text = folderDialog.SelectedPath;
                 // This only warns; the path is kept even when info.exe is not found there.
-                if (!File.Exists(Op.SelectedPath + "\\info.exe"))
+                if (!File.Exists(folderDialog.SelectedPath + "\\info.exe"))
                 {
                     MessageBox.Show(this, "Quik не найден!");
                 }

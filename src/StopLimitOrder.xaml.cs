@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -69,7 +68,7 @@ namespace MultiOrder
             {
                 if (MainWindow.Instance.IsQuikStarted())
                 {
-                    InfoWindow Title = new InfoWindow();
+                    InfoWindow newWindow = new InfoWindow();
                     // The count is read as an Int32, as ValidateInt accepts it, and a count of zero
                     // gives an empty list.
                     for (int i = 0; i < Convert.ToInt32(textBox1.Text); i++)
@@ -78,7 +77,7 @@ namespace MultiOrder
                         {
                             // Buy example: start 100, step 0.5, offset 0.2, i = 2 gives STOPPRICE
                             // 101 and PRICE 101.2, so the limit sits above the stop.
-                            Title.Transactions += "ACTION=NEW_STOP_ORDER; CLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + ClientComment() + "; \n" +
+                            newWindow.Transactions += "ACTION=NEW_STOP_ORDER; CLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + ClientComment() + "; \n" +
                                 "SECCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecCode + "; \n" +
                                 "CLASSCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecClass + "; \n" +
                                 "OPERATION=" + Operation + "; \n" +
@@ -96,7 +95,7 @@ namespace MultiOrder
                         // once per order, so each order gets its own TRANS_ID.
                         if (Operation == "S")
                         {
-                            Title.Transactions += "CLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + ClientComment() + "; \n" +
+                            newWindow.Transactions += "CLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + ClientComment() + "; \n" +
                                 "SECCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecCode + "; \n" +
                                 "CLASSCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecClass + "; \n" +
                                 "OPERATION=" + Operation + "; \n" +
@@ -110,8 +109,8 @@ namespace MultiOrder
                                 "STOPPRICE=" + (Convert.ToDecimal(textBox4.Text) - Convert.ToDecimal(textBox5.Text) * i).ToString() + "; |\n";
                         }
                     }
-                    Title.PrintParams(Title.Transactions);
-                    Title.ShowDialog();
+                    newWindow.PrintParams(newWindow.Transactions);
+                    newWindow.ShowDialog();
                 }
                 else
                 {
@@ -132,7 +131,7 @@ namespace MultiOrder
         {
             try
             {
-                int Temp = Convert.ToInt32((sender as TextBox).Text);
+                Convert.ToInt32((sender as TextBox).Text);
             }
             catch
             {
@@ -148,7 +147,7 @@ namespace MultiOrder
             {
                 try
                 {
-                    decimal Temp = Convert.ToDecimal((sender as TextBox).Text);
+                    Convert.ToDecimal((sender as TextBox).Text);
                 }
                 catch
                 {

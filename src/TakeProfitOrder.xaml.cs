@@ -70,7 +70,7 @@ namespace MultiOrder
             {
                 if (MainWindow.Instance.IsQuikStarted())
                 {
-                    InfoWindow a = new InfoWindow();
+                    InfoWindow newWindow = new InfoWindow();
                     // The count is parsed again on every pass, as the Int32 that ValidateInt accepts.
                     // Zero or a negative count builds no orders, and the dialog opens with no
                     // transactions.
@@ -81,7 +81,7 @@ namespace MultiOrder
                             // Buy orders step the trigger downward from the start price. i starts
                             // at 0, so the first order sits at the start price. Start 100 and step
                             // 0.5 give 100, 99.5, 99.0.
-                            a.Transactions = a.Transactions +
+                            newWindow.Transactions = newWindow.Transactions +
                                 "CLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + ClientComment() + "; \n" +
                                 "SECCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecCode + "; \n" +
                                 "CLASSCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecClass + "; \n" +
@@ -95,7 +95,7 @@ namespace MultiOrder
                         {
                             // Sell orders step the trigger upward. Start 100 and step 0.5 give
                             // 100, 100.5, 101.0.
-                            a.Transactions = a.Transactions +
+                            newWindow.Transactions = newWindow.Transactions +
                                 "CLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + ClientComment() + "; \n" +
                                 "SECCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecCode + "; \n" +
                                 "CLASSCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecClass + "; \n" +
@@ -108,8 +108,8 @@ namespace MultiOrder
                     }
                     // Orders are only shown here. Sending happens from InfoWindow after the user
                     // reviews them.
-                    a.PrintParams(a.Transactions);
-                    a.ShowDialog();
+                    newWindow.PrintParams(newWindow.Transactions);
+                    newWindow.ShowDialog();
                 }
                 else
                 {

@@ -65,40 +65,40 @@ namespace MultiOrder
                     // The order count is read as the Int32 that ValidateInt accepted.
                     for (int i = 0; i < Convert.ToInt32(textBox1.Text); i++)
                     {
-                        decimal SP2, price2;
+                        decimal stopPrice2;
                         if (Operation == "B")
                         {
                             // For a buy, the stop-limit rises by the step on each order (start
                             // 100, step 2 gives 100, 102, 104), while the take-profit falls by its
                             // own step.
-                            SP2 = Convert.ToDecimal(textBox4.Text) + Convert.ToDecimal(textBox5.Text) * i;
+                            stopPrice2 = Convert.ToDecimal(textBox4.Text) + Convert.ToDecimal(textBox5.Text) * i;
                             if (comboBox1.SelectedIndex == 1)
                             {
                                 // Closing-end mode counts the stop-limit down from the top: with
                                 // count 3, start 100 and step 2, orders 0, 1 and 2 get 104, 102
                                 // and 100.
-                                SP2 = Convert.ToDecimal(textBox4.Text) + Convert.ToDecimal(textBox1.Text) * Convert.ToDecimal(textBox5.Text) - Convert.ToDecimal(textBox5.Text) * (i + 1);
+                                stopPrice2 = Convert.ToDecimal(textBox4.Text) + Convert.ToDecimal(textBox1.Text) * Convert.ToDecimal(textBox5.Text) - Convert.ToDecimal(textBox5.Text) * (i + 1);
                             }
                             // Each order ends with "|", which separates orders in the text shown
                             // for review; ClientComment strips ";" and "|" so the comment cannot
                             // split a field or an order.
-                            window.Transactions += "ACCOUNT=" + MainWindow.Instance.ClientList.ElementAt(MainWindow.Instance.comboBox3.SelectedIndex)._Firm + "; \nCLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + ClientComment() + "; \nSECCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecCode + "; \nCLASSCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecClass + "; \nOPERATION=" + Operation + "; \nQUANTITY=" + MainWindow.Instance.CheckQiuk(textBox2.Text) + ";\n\nACTION=NEW_STOP_ORDER; \nSTOPPRICE=" + (Convert.ToDecimal(textBox7.Text) - Convert.ToDecimal(textBox8.Text) * i).ToString() + "; \nSTOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER; \nOFFSET=" + textBox9.Text + ";\nOFFSET_UNITS=PRICE_UNITS; \nSPREAD=" + textBox10.Text + ";\nSPREAD_UNITS=PRICE_UNITS; \nMARKET_TAKE_PROFIT=NO; \nSTOPPRICE2=" + SP2.ToString() + "; \nIS_ACTIVE_IN_TIME=NO; \nMARKET_STOP_LIMIT=NO;\nEXPIRY_DATE=" + Expiry + "; \nACTIVE_TO_TIME=235959; \nACTIVE_FROM_TIME=0; \nTRANS_ID=" + MainWindow.Instance.GetTransId() + "; \nPRICE=" + (Convert.ToDecimal(textBox6.Text) + SP2).ToString() + "; |\n";
+                            window.Transactions += "ACCOUNT=" + MainWindow.Instance.ClientList.ElementAt(MainWindow.Instance.comboBox3.SelectedIndex)._Firm + "; \nCLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + ClientComment() + "; \nSECCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecCode + "; \nCLASSCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecClass + "; \nOPERATION=" + Operation + "; \nQUANTITY=" + MainWindow.Instance.CheckQiuk(textBox2.Text) + ";\n\nACTION=NEW_STOP_ORDER; \nSTOPPRICE=" + (Convert.ToDecimal(textBox7.Text) - Convert.ToDecimal(textBox8.Text) * i).ToString() + "; \nSTOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER; \nOFFSET=" + textBox9.Text + ";\nOFFSET_UNITS=PRICE_UNITS; \nSPREAD=" + textBox10.Text + ";\nSPREAD_UNITS=PRICE_UNITS; \nMARKET_TAKE_PROFIT=NO; \nSTOPPRICE2=" + stopPrice2.ToString() + "; \nIS_ACTIVE_IN_TIME=NO; \nMARKET_STOP_LIMIT=NO;\nEXPIRY_DATE=" + Expiry + "; \nACTIVE_TO_TIME=235959; \nACTIVE_FROM_TIME=0; \nTRANS_ID=" + MainWindow.Instance.GetTransId() + "; \nPRICE=" + (Convert.ToDecimal(textBox6.Text) + stopPrice2).ToString() + "; |\n";
 
                         }
                         if (Operation == "S")
                         {
                             // For a sell, the stop-limit falls by the step on each order and the
                             // take-profit rises, mirroring the buy branch.
-                            price2 = Convert.ToDecimal(textBox4.Text) - Convert.ToDecimal(textBox5.Text) * i;
+                            stopPrice2 = Convert.ToDecimal(textBox4.Text) - Convert.ToDecimal(textBox5.Text) * i;
                             if (comboBox1.SelectedIndex == 1)
                             {
                                 // Mirror of the buy case: with count 3, start 100 and step 2,
                                 // orders 0, 1 and 2 get 96, 98 and 100.
-                                price2 = Convert.ToDecimal(textBox4.Text) - Convert.ToDecimal(textBox1.Text) * Convert.ToDecimal(textBox5.Text) + Convert.ToDecimal(textBox5.Text) * (i + 1);
+                                stopPrice2 = Convert.ToDecimal(textBox4.Text) - Convert.ToDecimal(textBox1.Text) * Convert.ToDecimal(textBox5.Text) + Convert.ToDecimal(textBox5.Text) * (i + 1);
                             }
                             // Same fields as the buy branch, in another order. The limit price is
                             // the stop-limit minus the price shift, where a buy adds it.
-                            window.Transactions += "ACTION=NEW_STOP_ORDER; \nCLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + ClientComment() + "; \nSECCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecCode + "; \nCLASSCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecClass + "; \nOPERATION=" + Operation + "; \nQUANTITY=" + MainWindow.Instance.CheckQiuk(textBox2.Text) + ";\n\nSTOPPRICE=" + (Convert.ToDecimal(textBox7.Text) + Convert.ToDecimal(textBox8.Text) * i).ToString() + "; \nSTOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER; \nOFFSET=" + textBox9.Text + ";\nOFFSET_UNITS=PRICE_UNITS; \nSPREAD=" + textBox10.Text + ";\nSPREAD_UNITS=PRICE_UNITS; \nMARKET_TAKE_PROFIT=NO; \nSTOPPRICE2=" + price2.ToString() + "; \nIS_ACTIVE_IN_TIME=NO; \nMARKET_STOP_LIMIT=NO;\nEXPIRY_DATE=" + Expiry + "; \nACTIVE_TO_TIME=235959; \nACTIVE_FROM_TIME=0; \nACCOUNT=" + MainWindow.Instance.ClientList.ElementAt(MainWindow.Instance.comboBox3.SelectedIndex)._Firm + "; \nTRANS_ID=" + MainWindow.Instance.GetTransId() + "; \nPRICE=" + (price2 - Convert.ToDecimal(textBox6.Text)).ToString() + "; |\n";
+                            window.Transactions += "ACTION=NEW_STOP_ORDER; \nCLIENT_CODE=" + MainWindow.Instance.comboBox3.SelectedItem.ToString() + "//" + ClientComment() + "; \nSECCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecCode + "; \nCLASSCODE=" + MainWindow.Instance.SecList.ElementAt(MainWindow.Instance.comboBox2.SelectedIndex).SecClass + "; \nOPERATION=" + Operation + "; \nQUANTITY=" + MainWindow.Instance.CheckQiuk(textBox2.Text) + ";\n\nSTOPPRICE=" + (Convert.ToDecimal(textBox7.Text) + Convert.ToDecimal(textBox8.Text) * i).ToString() + "; \nSTOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER; \nOFFSET=" + textBox9.Text + ";\nOFFSET_UNITS=PRICE_UNITS; \nSPREAD=" + textBox10.Text + ";\nSPREAD_UNITS=PRICE_UNITS; \nMARKET_TAKE_PROFIT=NO; \nSTOPPRICE2=" + stopPrice2.ToString() + "; \nIS_ACTIVE_IN_TIME=NO; \nMARKET_STOP_LIMIT=NO;\nEXPIRY_DATE=" + Expiry + "; \nACTIVE_TO_TIME=235959; \nACTIVE_FROM_TIME=0; \nACCOUNT=" + MainWindow.Instance.ClientList.ElementAt(MainWindow.Instance.comboBox3.SelectedIndex)._Firm + "; \nTRANS_ID=" + MainWindow.Instance.GetTransId() + "; \nPRICE=" + (stopPrice2 - Convert.ToDecimal(textBox6.Text)).ToString() + "; |\n";
                         }
                     }
                     window.PrintParams(window.Transactions);
