@@ -33,10 +33,10 @@ namespace MultiOrder
                 {
                     SecList.Add(new MainWindow.Security()
                     {
-                        SecName = Line.Split(";"[0])[0],
-                        SecCode = Line.Split(";"[0])[1],
-                        SecClass = Line.Split(";"[0])[2],
-                        FullName = Line.Split(";"[0])[0] + " [" + Line.Split(";"[0])[1] + "@" + Line.Split(";"[0])[2] + "]"
+                        SecName = Line.Split(';')[0],
+                        SecCode = Line.Split(';')[1],
+                        SecClass = Line.Split(';')[2],
+                        FullName = Line.Split(';')[0] + " [" + Line.Split(';')[1] + "@" + Line.Split(';')[2] + "]"
                     });
                     Line = myFile.ReadLine();
                 }

@@ -55,7 +55,7 @@ namespace MultiOrder
             if (pid == 0)
                 return "";
             Process proc = Process.GetProcessById((int)pid);
-            return proc.MainModule.FileName.ToString();
+            return proc.MainModule.FileName;
         }
         /// <summary>
         /// Проверка запуска Quik
